@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace SomeUsbDev
+{
+    public partial class SomeDevManageControl : UserControl
+    {
+    }
+}
