@@ -134,12 +134,13 @@ namespace SomeUsbDev
                         knownDevices.Add(registryDevice.DeviceProperties["LocationInformation"].ToString(), newDev);
                         var newDevTab = new TabPage(device.Info.SerialString + "( " + registryDevice.DeviceProperties["LocationInformation"] + " )");
                         newDevTab.Controls.Add(newDev);
-                        mainTabControl.TabPages.Add(newDevTab);
-
+                        // The empty page goes first: Mono leaves a new page blank when the
+                        // selected page is removed after it is added.
                         if (mainTabControl.TabPages.Contains(emptyTabPage))
                         {
                             mainTabControl.TabPages.Remove(emptyTabPage);
                         }
+                        mainTabControl.TabPages.Add(newDevTab);
                     }
                 }
             }
@@ -185,6 +186,8 @@ namespace SomeUsbDev
                 }
                 foreach (TabPage tabPage in tabPages)
                 {
+                    // Mono's TabControl fails to remove a selected page that holds the focus.
+                    ActiveControl = mainTabControl;
                     mainTabControl.TabPages.Remove(tabPage);
                 }
                 if (mainTabControl.TabPages.Count == 0)
