@@ -161,6 +161,10 @@ namespace SomeUsbDev.Tests
                         string gadget = Plug("SD0002", "USB2-Port1");
                         Pump(() => TabNames(form)[0] != "No devices connected");
                         Assert.Equal(new[] { "SD0002( USB2-Port1 )" }, TabNames(form));
+                        // The new page shows, and a person's last click leaves the focus in it.
+                        Button onButton = Find<Button>(form, "onButton");
+                        Assert.True(onButton.Visible);
+                        onButton.Select();
 
                         File.Delete(gadget);
                         Pump(() => TabNames(form)[0] == "No devices connected");
