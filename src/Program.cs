@@ -24,8 +24,8 @@ namespace SomeUsbDev
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Application.Run(new SomeDevForm());
-            // Runs only after the main form closes, so every device opened during the session is
-            // still open until this point; releasing the library here ends its use for the whole
+            // Runs only after the main form closes, so the gadgets' pages hold their devices open
+            // until this point; releasing the library here ends its use for the whole
             // process.
             UsbDevice.Exit();
         }
@@ -59,6 +59,7 @@ namespace SomeUsbDev
                         }
                     }
                 }
+                usbDevice.Close();
             }
             Console.WriteLine("--------------------------------------------------------");
         }

@@ -29,6 +29,10 @@ namespace SomeUsbDev
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                notifier.Enabled = false;
+            }
             base.Dispose(disposing);
         }
 
@@ -68,12 +72,13 @@ namespace SomeUsbDev
         #endregion
 
         private System.Windows.Forms.TabControl mainTabControl;
+        private WindowsDeviceNotifier notifier;
 
         public SomeDevForm()
         {
             InitializeComponent();
 
-            var notifier = new WindowsDeviceNotifier();
+            notifier = new WindowsDeviceNotifier();
             notifier.Enabled = true;
             notifier.OnDeviceNotify += deviceNotifier_OnDeviceNotify;
 
@@ -94,7 +99,7 @@ namespace SomeUsbDev
             {
                 UsbDevice device;
 
-                registryDevice.Open(out device);
+                if (!registryDevice.Open(out device)) continue;
 
                 if ((ushort)device.Info.Descriptor.VendorID == 0xfff0 &&
                     device.Info.Descriptor.ProductID == 1)
@@ -109,7 +114,9 @@ namespace SomeUsbDev
                         mainTabControl.TabPages.Remove(emptyTabPage);
                     }
                     found.Add(registryDevice.DeviceProperties["LocationInformation"].ToString(), sampleDevice);
+                    continue;
                 }
+                device.Close();
             }
 
             return found;
@@ -124,7 +131,7 @@ namespace SomeUsbDev
             foreach (UsbRegistry registryDevice in deviceList)
             {
                 UsbDevice device;
-                registryDevice.Open(out device);
+                if (!registryDevice.Open(out device)) continue;
                 if ((ushort)device.Info.Descriptor.VendorID == 0xfff0 && device.Info.Descriptor.ProductID == 1)
                 {
                     SomeDevManageControl deviceControl;
@@ -141,8 +148,10 @@ namespace SomeUsbDev
                             mainTabControl.TabPages.Remove(emptyTabPage);
                         }
                         mainTabControl.TabPages.Add(newDevTab);
+                        continue;
                     }
                 }
+                device.Close();
             }
         }
 
@@ -159,7 +168,8 @@ namespace SomeUsbDev
                 UsbDevice device;
 
                 registryDevice.Open(out device);
-                if ((ushort)device.Info.Descriptor.VendorID == 0xfff0 && device.Info.Descriptor.ProductID == 1)
+                // A device that cannot be opened again stays by its location: its page may hold it.
+                if (device == null || (ushort)device.Info.Descriptor.VendorID == 0xfff0 && device.Info.Descriptor.ProductID == 1)
                 {
 
                     SomeDevManageControl knownDeviceControl;
@@ -168,6 +178,7 @@ namespace SomeUsbDev
                         foundDeconnectedDevices.Remove(registryDevice.DeviceProperties["LocationInformation"].ToString());
                     }
                 }
+                if (device != null) device.Close();
             }
 
             foreach (KeyValuePair<string, SomeDevManageControl> pair in foundDeconnectedDevices)

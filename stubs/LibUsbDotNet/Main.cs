@@ -39,12 +39,13 @@ namespace LibUsbDotNet.Main
         public Dictionary<string, object> DeviceProperties { get; private set; }
 
         /// <summary>
-        /// A new open handle on the device, or false with null when its file has gone.
+        /// A new open handle on the device, or false with null when its file has gone or its
+        /// access is denied.
         /// </summary>
         public bool Open(out UsbDevice _usbDevice)
         {
             StubDevice device = StubDevice.Read(path);
-            _usbDevice = device == null ? null : new UsbDevice(device);
+            _usbDevice = device == null || device.Denied ? null : new UsbDevice(device);
             return _usbDevice != null;
         }
     }

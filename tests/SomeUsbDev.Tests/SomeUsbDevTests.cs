@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -30,10 +31,10 @@ namespace SomeUsbDev.Tests
         }
 
         // Writes the device file beside the bus, then moves it in whole, as a plug-in.
-        private string Plug(string _serial, string _location, int _leds = 4, string _vid = "FFF0")
+        private string Plug(string _serial, string _location, int _leds = 4, string _vid = "FFF0", string _more = "")
         {
             string path = Path.Combine(bus, _serial), temp = bus + "-" + _serial;
-            File.WriteAllText(temp, "vid=" + _vid + "\npid=0001\nserial=" + _serial + "\nlocation=" + _location + "\nleds=" + _leds + "\n");
+            File.WriteAllText(temp, "vid=" + _vid + "\npid=0001\nserial=" + _serial + "\nlocation=" + _location + "\nleds=" + _leds + "\n" + _more);
             File.Move(temp, path);
             return path;
         }
@@ -43,6 +44,12 @@ namespace SomeUsbDev.Tests
             UsbDevice device;
             UsbDevice.AllDevices.Single(r => (string)r.DeviceProperties["LocationInformation"] == _location).Open(out device);
             return device;
+        }
+
+        // The handles that the stand-in library holds open.
+        private static int OpenHandles()
+        {
+            return ((System.Collections.ICollection)typeof(UsbDevice).GetField("opened", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Count;
         }
 
         private static T Find<T>(Control _parent, string _name) where T : Control
@@ -102,6 +109,7 @@ namespace SomeUsbDev.Tests
             Plug("SD0001", "USB1-Port1");
             Plug("SD0002", "USB1-Port2");
             Plug("MOUSE01", "USB1-Port3", 0, "046D");
+            Plug("LOCKED1", "USB1-Port4", 0, "046D", "access=denied\n");
             using (var form = new SomeDevForm())
                 Assert.Equal(new[] { "SD0001", "SD0002" }, TabNames(form));
         }
@@ -143,8 +151,7 @@ namespace SomeUsbDev.Tests
             }
         }
 
-        // On a thread of its own, whose timers are this form's notifier's alone: the forms of
-        // the other tests keep their notifiers running on theirs.
+        // On a thread of its own, whose timers are this form's notifier's alone.
         [Fact]
         public void PluggingAndUnpluggingAddsAndRemovesTabs()
         {
@@ -155,6 +162,8 @@ namespace SomeUsbDev.Tests
                 {
                     // Mono starts a timer only on a thread that has its message queue already.
                     Application.DoEvents();
+                    Plug("MOUSE01", "USB1-Port2", 0, "046D");
+                    Plug("LOCKED1", "USB1-Port3", 0, "046D", "access=denied\n");
                     using (var form = new SomeDevForm())
                     {
                         form.Show();
@@ -169,6 +178,8 @@ namespace SomeUsbDev.Tests
                         File.Delete(gadget);
                         Pump(() => TabNames(form)[0] == "No devices connected");
                         Assert.Equal(new[] { "No devices connected" }, TabNames(form));
+                        // The events closed every device that they opened.
+                        Assert.Equal(0, OpenHandles());
                     }
                 }
                 catch (Exception e) { failure = ExceptionDispatchInfo.Capture(e); }

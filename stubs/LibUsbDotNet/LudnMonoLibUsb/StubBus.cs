@@ -8,7 +8,8 @@ using System.IO;
 namespace LibUsbDotNet.LudnMonoLibUsb
 {
     /// <summary>
-    /// One device file on the bus, lines vid=FFF0, pid=0001 (hex), serial=, location=, leds=N.
+    /// One device file on the bus, lines vid=FFF0, pid=0001 (hex), serial=, location=, leds=N,
+    /// and access=denied for a device that this user may not open.
     /// </summary>
     public class StubDevice
     {
@@ -18,6 +19,7 @@ namespace LibUsbDotNet.LudnMonoLibUsb
         public string Serial = "";
         public string Location = "";
         public int Leds;
+        public bool Denied;
 
         /// <summary>
         /// The devices plugged now; none when LIBUSB_STUB_BUS is unset.
@@ -60,6 +62,7 @@ namespace LibUsbDotNet.LudnMonoLibUsb
                     case "serial": device.Serial = value; break;
                     case "location": device.Location = value; break;
                     case "leds": device.Leds = int.Parse(value); break;
+                    case "access": device.Denied = value == "denied"; break;
                 }
             }
             return device;
