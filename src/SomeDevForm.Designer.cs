@@ -101,8 +101,8 @@ namespace SomeUsbDev
 
                 if (!registryDevice.Open(out device)) continue;
 
-                if ((ushort)device.Info.Descriptor.VendorID == 0xfff0 &&
-                    device.Info.Descriptor.ProductID == 1)
+                if ((ushort)device.Info.Descriptor.VendorID == SomeDev.VID &&
+                    device.Info.Descriptor.ProductID == SomeDev.PID)
                 {
                     var sampleDevice = new SomeDevManageControl(device,
                         registryDevice.DeviceProperties["LocationInformation"].ToString());
@@ -132,7 +132,7 @@ namespace SomeUsbDev
             {
                 UsbDevice device;
                 if (!registryDevice.Open(out device)) continue;
-                if ((ushort)device.Info.Descriptor.VendorID == 0xfff0 && device.Info.Descriptor.ProductID == 1)
+                if ((ushort)device.Info.Descriptor.VendorID == SomeDev.VID && device.Info.Descriptor.ProductID == SomeDev.PID)
                 {
                     SomeDevManageControl deviceControl;
                     if (knownDevices.TryGetValue(registryDevice.DeviceProperties["LocationInformation"].ToString(), out deviceControl) == false)
@@ -169,7 +169,7 @@ namespace SomeUsbDev
 
                 registryDevice.Open(out device);
                 // A device that cannot be opened again stays by its location: its page may hold it.
-                if (device == null || (ushort)device.Info.Descriptor.VendorID == 0xfff0 && device.Info.Descriptor.ProductID == 1)
+                if (device == null || (ushort)device.Info.Descriptor.VendorID == SomeDev.VID && device.Info.Descriptor.ProductID == SomeDev.PID)
                 {
 
                     SomeDevManageControl knownDeviceControl;
