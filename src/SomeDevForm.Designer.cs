@@ -156,11 +156,11 @@ namespace SomeUsbDev
         }
 
         /// <summary>
-        /// Find Disconected device
+        /// Find disconnected devices
         /// </summary>
-        private void FindDisonnectedDevices()
+        private void FindDisconnectedDevices()
         {
-            var foundDeconnectedDevices = new Dictionary<string, SomeDevManageControl>(knownDevices);
+            var disconnectedDevices = new Dictionary<string, SomeDevManageControl>(knownDevices);
             UsbRegDeviceList deviceList = UsbDevice.AllDevices;
     
             foreach(UsbRegistry registryDevice in deviceList)
@@ -173,25 +173,25 @@ namespace SomeUsbDev
                 {
 
                     SomeDevManageControl knownDeviceControl;
-                    if (foundDeconnectedDevices.TryGetValue(registryDevice.DeviceProperties["LocationInformation"].ToString(), out knownDeviceControl))
+                    if (disconnectedDevices.TryGetValue(registryDevice.DeviceProperties["LocationInformation"].ToString(), out knownDeviceControl))
                     {
-                        foundDeconnectedDevices.Remove(registryDevice.DeviceProperties["LocationInformation"].ToString());
+                        disconnectedDevices.Remove(registryDevice.DeviceProperties["LocationInformation"].ToString());
                     }
                 }
                 if (device != null) device.Close();
             }
 
-            foreach (KeyValuePair<string, SomeDevManageControl> pair in foundDeconnectedDevices)
+            foreach (KeyValuePair<string, SomeDevManageControl> pair in disconnectedDevices)
             {
                 knownDevices.Remove(pair.Key);
-                SomeDevManageControl device = pair.Value;
+                SomeDevManageControl deviceControl = pair.Value;
 
                 List<TabPage> tabPages = new List<TabPage>();
                 foreach (TabPage tabPage in mainTabControl.TabPages)
                 {
-                    if (tabPage.Controls.Contains(device))
+                    if (tabPage.Controls.Contains(deviceControl))
                     {
-                        device.CloseAll();
+                        deviceControl.CloseAll();
                         tabPages.Add(tabPage);
                     }
                 }
@@ -216,7 +216,7 @@ namespace SomeUsbDev
                 FindNewConnectedDevices();
             }
 
-            FindDisonnectedDevices();
+            FindDisconnectedDevices();
 
             Console.WriteLine(@"--- List of connected devices ---");
             foreach (var keyValuePair in knownDevices)
