@@ -1,5 +1,4 @@
 using System;
-using System.Collections.ObjectModel;
 using System.Windows.Forms;
 using LibUsbDotNet;
 using LibUsbDotNet.Info;
@@ -32,15 +31,13 @@ namespace SomeUsbDev
 
         static void UsbShow()
         {
-            UsbRegDeviceList allDevices = UsbDevice.AllDevices;
             Console.WriteLine("--------------------------------------------------------");
-            foreach (UsbRegistry usbRegistry in allDevices)
+            foreach (UsbRegistry usbRegistry in UsbDevice.AllDevices)
             {
                 UsbDevice usbDevice;
                 // Devices that cannot be opened are skipped, so this dump lists only openable
                 // devices.
-                bool open = usbRegistry.Open(out usbDevice);
-                if (!open)
+                if (!usbRegistry.Open(out usbDevice))
                 {
                     continue;
                 }
@@ -48,12 +45,10 @@ namespace SomeUsbDev
                 foreach (UsbConfigInfo configInfo in usbDevice.Configs)
                 {
                     Console.WriteLine(configInfo);
-                    ReadOnlyCollection<UsbInterfaceInfo> interfaceInfoList = configInfo.InterfaceInfoList;
-                    foreach (UsbInterfaceInfo interfaceInfo in interfaceInfoList)
+                    foreach (UsbInterfaceInfo interfaceInfo in configInfo.InterfaceInfoList)
                     {
                         Console.WriteLine(interfaceInfo);
-                        ReadOnlyCollection<UsbEndpointInfo> endpointInfoList = interfaceInfo.EndpointInfoList;
-                        foreach (UsbEndpointInfo endpointInfo in endpointInfoList)
+                        foreach (UsbEndpointInfo endpointInfo in interfaceInfo.EndpointInfoList)
                         {
                             Console.WriteLine(endpointInfo);
                         }
