@@ -41,7 +41,7 @@ namespace SomeUsbDev
             this.blinkButton = new System.Windows.Forms.Button();
             this.offButton = new System.Windows.Forms.Button();
             this.onButton = new System.Windows.Forms.Button();
-            this.label1 = new System.Windows.Forms.Label();
+            this.locationLabel = new System.Windows.Forms.Label();
             ((System.ComponentModel.ISupportInitialize)(this.offTimeTrackBar)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.onTimeTrackBar)).BeginInit();
             this.SuspendLayout();
@@ -164,20 +164,20 @@ namespace SomeUsbDev
             this.onButton.UseVisualStyleBackColor = true;
             this.onButton.Click += new System.EventHandler(this.OnButtonClick);
             // 
-            // label1
+            // locationLabel
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(65, 8);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(28, 13);
-            this.label1.TabIndex = 22;
-            this.label1.Text = "Loc:";
+            this.locationLabel.AutoSize = true;
+            this.locationLabel.Location = new System.Drawing.Point(65, 8);
+            this.locationLabel.Name = "locationLabel";
+            this.locationLabel.Size = new System.Drawing.Size(28, 13);
+            this.locationLabel.TabIndex = 22;
+            this.locationLabel.Text = "Loc:";
             // 
             // SomeDevManageControl
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this.locationLabel);
             this.Controls.Add(this.offTimeTextBox);
             this.Controls.Add(this.onTimeTextBox);
             this.Controls.Add(this.offTimeTrackBar);
@@ -215,7 +215,7 @@ namespace SomeUsbDev
 
         private int ledBlinkOnTime = 500;
         private int ledBlinkOffTime = 500;
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label locationLabel;
         private readonly int ledCount;
         private SomeDev someDev;
 
@@ -230,7 +230,7 @@ namespace SomeUsbDev
             SampleSomeDev = new SomeDev(_usbDevice);
 
             InitializeComponent();
-            label1.Text = @"Loc: " + _loc;
+            locationLabel.Text = @"Loc: " + _loc;
 
             ledBlinkOnTime = onTimeTrackBar.Value * 10;
             ledBlinkOffTime = offTimeTrackBar.Value * 10;

@@ -120,7 +120,7 @@ namespace SomeUsbDev.Tests
             Plug("SD0001", "USB1-Port1", 2);
             using (var page = new SomeDevManageControl(Open("USB1-Port1"), "USB1-Port1"))
             {
-                Assert.Equal("Loc: USB1-Port1", Find<Label>(page, "label1").Text);
+                Assert.Equal("Loc: USB1-Port1", Find<Label>(page, "locationLabel").Text);
                 Assert.Equal(new[] { true, true, false, false },
                     new[] { "led1checkbox", "led2checkbox", "led3checkbox", "led4checkbox" }.Select(n => Find<CheckBox>(page, n).Visible));
                 Assert.Equal("250", Find<TextBox>(page, "onTimeTextBox").Text);
